@@ -1,0 +1,16 @@
+namespace GoogleMobileAds.Api
+{
+    /// <summary>
+    /// Describes where to position BannerView ads.
+    /// </summary>
+    public enum AdPosition
+    {
+        Top = 0,
+        Bottom = 1,
+        TopLeft = 2,
+        TopRight = 3,
+        BottomLeft = 4,
+        BottomRight = 5,
+        Center = 6
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum  Modification 
+{
+    None,
+    Hint,
+    Coin,
+    EXP
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum RenderBillBoardType {
+    Normal = 0,
+    Horizontal = 1,
+    Vertical = 2
+}
