@@ -1,0 +1,4 @@
+// Stand-in for the Unity engine: grows in this folder.
+namespace UnityEngine
+{
+}
