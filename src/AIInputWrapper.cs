@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AIInputWrapper : ISnowBallInput
 {
-    public override Vector3 Direction { get => base.Direction; set => base.Direction = value; }
+    public new Vector3 Direction { get => base.Direction; set => base.Direction = value; }
 
     private int layerMask= 0;
 

@@ -514,10 +514,10 @@ public class BallHolderController : MonoBehaviour
         }
         
         var dir = input.Direction;
-        // This squares each axis but keeps its sign, so small stick input gives finer control.
+        // This squares x and z but keeps their sign, so small stick input gives finer control.
         // Example: 0.5 becomes 0.25 and -0.5 becomes -0.25.
         dir.x = Mathf.Abs(dir.x) * dir.x;
-        dir.y = Mathf.Abs(dir.y) * dir.y;
+        dir.z = Mathf.Abs(dir.z) * dir.z;
 
         if (dir.magnitude > 0)
         {
@@ -550,6 +550,7 @@ public class BallHolderController : MonoBehaviour
 
     private void MakeSnowBall(float size = 0, float delayTime = 0.5f)
     {
+        snowballMakingReserve = StartCoroutine(_MakeSnowBall(size, delayTime));
     }
 
     private IEnumerator _MakeSnowBall(float size, float delayTime)

@@ -19,9 +19,8 @@ public class ItemSkin : MonoBehaviour
 
         Name.text = character.Name;
 
-        // Reads whatever model is under FBX now, which is the one placed by the previous call,
-        // since the new model is added at the end.
-        var model = FBX.transform.GetChild(0).GetComponent<Model>();
+        // Reads the gem icon from this card's own character model prefab.
+        var model = character.FBX.GetComponent<Model>();
         if (model != null)
         {
             iconGem.sprite = model.gemIcon;
@@ -42,14 +41,20 @@ public class ItemSkin : MonoBehaviour
                     Require.text = "Buy " + character.Amount.ToString("#,##0") + " star(s)";
                     SelectLabel.text = "BUY";
                     Selected.onClick.RemoveAllListeners();
-                    Selected.onClick.AddListener(() => { });
+                    Selected.onClick.AddListener(() => {
+                        // Pays Amount from the coins kept in PlayerPrefs "coin"; too few change nothing.
+                        var coin = PlayerPrefs.GetInt("coin", 0);
+                        if (coin < character.Amount) return;
+                        PlayerPrefs.SetInt("coin", coin - character.Amount);
+                        CharacterUnlocking.Instance.UnlockCharacter(index);
+                    });
                     break;
 
                 case RequireUnlock.KillEnemy:
-                    // Unlocks only when the stored kill count exceeds Amount. With Amount 10, the
-                    // 10th kill still shows "Kill 0" and the 11th unlocks.
+                    // Unlocks once the stored kill count reaches Amount. With Amount 10, the 10th
+                    // kill unlocks.
                     var kill = character.Amount - PlayerPrefs.GetInt("killEnemy", 0);
-                    if(kill < 0){            
+                    if(kill <= 0){            
                         character.Unlocked = true;
                         Require.text = string.Empty;
                         SelectLabel.text = "SELECT";

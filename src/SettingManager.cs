@@ -2,7 +2,6 @@ using DG.Tweening;
 using HyperCasual;
 using System;
 using UnityEngine;
-using Facebook.Unity;
 using UnityEngine.UI;
 using UniRx;
 
@@ -40,7 +39,10 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager> {
                 VibrationsManager.Instance.usingVibarte = state;
             }
         });
-        RPRenderQuality  .Subscribe(_ => {
+        RPRenderQuality  .Subscribe(quality => {
+            store.Set(Keys.renderQuality, quality);
+            store.Save();
+            QualitySettings.SetQualityLevel(quality);
         });
     }
 

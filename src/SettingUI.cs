@@ -25,6 +25,8 @@ public class SettingUI : MonoBehaviour
         BackButton  .onClick.AddListener(()   => { StateManager.Instance.ShiftTo(StateManager.Title); });
 
         QualityTab.Init(SettingManager.Instance.RPRenderQuality);
+        VibrationButton.onClick.AddListener(() => { SettingManager.Instance.RPEnableVibration.Value = !SettingManager.Instance.RPEnableVibration.Value; });
+        SettingManager.Instance.RPEnableVibration.Subscribe(on => { VibrationButton.ChangeContents(on); });
 
         // A missing preference counts as on (1). Any stored value other than 1 means muted.
         int isAudio = PlayerPrefs.GetInt("AudioGame", 1);

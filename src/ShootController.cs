@@ -16,6 +16,7 @@ public class ShootController : MonoBehaviour
         // ゲームの入力処理
         StateManager.Game.OnUpdate.Subscribe(_ => {
             if (Input.GetMouseButtonUp(0)) {
+                player.Shoot();
             }
         });
     }

@@ -71,7 +71,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager> {
     }
 
     public Color GetSelectedColor(Color defColor) {
-        return Color.white;
+        return kvs.Value.HasKey("selectedColor") ? kvs.Value.Get<Color>("selectedColor") : defColor;
     }
 
     public void SelectSkin(Skin skin, Color color) {

@@ -79,7 +79,7 @@ namespace HyperCasual.Conditions
 
         public override bool IsSatisfied()
         {
-            return false;
+            return Calculator.Calculate(System.DateTime.Now - ADSController.Instance.LastInterstitialShownTime, this.compare, this.span.ToTimeSpan());
         }
     }
 
@@ -98,7 +98,7 @@ namespace HyperCasual.Conditions
 
         public override bool IsSatisfied()
         {
-            return false;
+            return Calculator.Calculate(System.DateTime.Now - ADSController.Instance.LastRewardPaidTime, this.compare, this.span.ToTimeSpan());
         }
     }
 

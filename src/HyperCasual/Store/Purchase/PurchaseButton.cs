@@ -2,6 +2,7 @@ using HyperCasual.Attributes;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using UnityEngine.Purchasing;
 
 namespace HyperCasual.Store.Purchase
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using HyperCasual.Store.Purchase.Adapters;
 
 

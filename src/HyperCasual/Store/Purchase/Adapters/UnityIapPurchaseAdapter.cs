@@ -178,6 +178,15 @@ namespace HyperCasual.Store.Purchase.Adapters
                 onFailure.Invoke(PurchaseManager.Error.NotSupported);
                 return;
             }
+
+            // The restored purchases come back through ProcessPurchase before the callback.
+            InitializePurchasing(
+                onSuccess: () => storeExtensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions(result =>
+                {
+                    if (result) onSuccess.Invoke();
+                    else onFailure.Invoke(PurchaseManager.Error.StoreError);
+                }),
+                onFailure: onFailure);
         }
 
         #endregion

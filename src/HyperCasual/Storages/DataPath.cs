@@ -1,0 +1,10 @@
+namespace HyperCasual.Storages
+{
+    /// <summary>
+    /// The folder where stores keep their files.
+    /// </summary>
+    public interface DataPath
+    {
+        string Path { get; }
+    }
+}

@@ -1,4 +1,0 @@
-// Stand-in for the Unity engine: grows in this folder.
-namespace UnityEngine
-{
-}
