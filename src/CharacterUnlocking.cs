@@ -108,7 +108,7 @@ public class CharacterUnlocking : SingletonMonoBehaviour<CharacterUnlocking>
     /// Unlocks each locked character of the type whose Amount the value reaches. A negative value
     /// reads the count the game keeps: "killEnemy" kills, "winTime" wins, or the current rank.
     /// Coin characters are bought and the tournament's prize is unlocked by TournamentUI, so
-    /// neither unlocks here.
+    /// neither unlocks here; nor does Level, which the card shows as locked.
     /// </summary>
     public void UpdateUnlockingState(RequireUnlock type, int value = -1)
     {
@@ -121,7 +121,7 @@ public class CharacterUnlocking : SingletonMonoBehaviour<CharacterUnlocking>
                 default: value = ScoreManager.Instance.Rank; break;
             }
         }
-        if (type == RequireUnlock.Coin || type == RequireUnlock.CompleteTuornament) return;
+        if (type == RequireUnlock.Coin || type == RequireUnlock.CompleteTuornament || type == RequireUnlock.Level) return;
 
         for (var i = 0; i < characterUnlocks.Count; i++)
         {

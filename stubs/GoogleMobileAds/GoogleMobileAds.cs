@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api, v3 API): a rewarded video and an interstitial that
-// load at once and show at once; the rewarded video pays its reward when shown. (AdPosition is the game's own copy, in src/.)
+// load at once (fail without network) and show at once; the rewarded video pays its reward when shown. (AdPosition is the game's own copy, in src/.)
 using System;
 using UnityEngine;
 
@@ -46,11 +46,20 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
+            if (Offline(this, OnAdFailedToLoad)) return;
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() => loaded;
+
+        /// <summary>Without network (Application.internetReachability) a load fails, as the SDK's does.</summary>
+        internal static bool Offline(object ad, EventHandler<AdFailedToLoadEventArgs> onFailed)
+        {
+            if (Application.internetReachability != NetworkReachability.NotReachable) return false;
+            onFailed?.Invoke(ad, new AdFailedToLoadEventArgs { Message = "Network Error" });
+            return true;
+        }
 
         /// <summary>Plays the loaded video to its end: OnAdRewarded, then OnAdClosed.</summary>
         public void Show()
@@ -74,7 +83,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (destroyed) return;
+            if (destroyed || RewardBasedVideoAd.Offline(this, OnAdFailedToLoad)) return;
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }

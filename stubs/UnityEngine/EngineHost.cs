@@ -54,7 +54,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: Time advances; Start of new components; fixed steps (FixedUpdate, physics, triggers); Start, Update;
-        /// coroutines; Invoke timers; OnFrame; end-of-frame Destroy; Time.frameCount++.
+        /// coroutines; Invoke timers; OnFrame; LateUpdate; end-of-frame Destroy; Time.frameCount++.
         /// </summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
@@ -82,6 +82,7 @@ namespace UnityEngine
             foreach (var inv in invokes.OrderBy(i => i.at).ToArray())
                 if (inv.at <= Time.time && invokes.Remove(inv) && !inv.mb.destroyed) Send(inv.mb, inv.method);
             OnFrame?.Invoke();
+            Pass("LateUpdate");
             foreach (var d in destroyQueue.ToArray())
                 if (d.at <= Time.time && destroyQueue.Remove(d)) DestroyNow(d.obj);
             Time.frameCount++;

@@ -206,6 +206,7 @@ namespace UnityEngine
     {
         static int level;
         public static void SetQualityLevel(int index) => level = index;
+        public static int GetQualityLevel() => level;
     }
 
     public class TrailRenderer : Renderer
