@@ -154,27 +154,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No state machine: lastTrigger is the last SetTrigger's name; GetBool tells whether a trigger is still set.</summary>
+    /// <summary>No state machine: triggers are only kept until reset.</summary>
     public class Animator : Behaviour
     {
         readonly HashSet<string> triggers = new HashSet<string>();
-        public string lastTrigger;
 
-        public void SetTrigger(string name) { lastTrigger = name; triggers.Add(name); }
+        public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
-        public bool GetBool(string name) => triggers.Contains(name);
     }
 
     public class Sprite : Object { }
     public class AudioClip : Object { }
 
-    /// <summary>No sound: Play marks it playing.</summary>
+    /// <summary>No sound: Play does nothing.</summary>
     public class AudioSource : Behaviour
     {
-        bool playing;
         public AudioClip clip { get; set; }
-        public bool isPlaying => playing && on;
-        public void Play() => playing = true;
+        public void Play() { }
     }
 
     public static class AudioListener { public static bool pause { get; set; } }
