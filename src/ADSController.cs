@@ -52,7 +52,6 @@ public class ADSController : SingletonMonoBehaviour<ADSController>
             // Loads the next video ahead of time.
             RequestRewardBasedVideo(false, null);
         };
-        rewardState = AdsState.Created;
         RequestRewardBasedVideo(false, null);
         RequestInterstitial(false);
     }
@@ -93,7 +92,6 @@ public class ADSController : SingletonMonoBehaviour<ADSController>
 
         if (interstitial != null) interstitial.Destroy();
         interstitial = new InterstitialAd(interstitialId);
-        interstitialState = AdsState.Created;
         interstitial.OnAdLoaded += (sender, args) =>
         {
             interstitialState = AdsState.Loaded;

@@ -82,12 +82,10 @@ public class CharacterUnlocking : SingletonMonoBehaviour<CharacterUnlocking>
     }
 
     /// <summary>
-    /// Saves the pick and puts the character on the player and the title viewer. Locked characters
-    /// are ignored.
+    /// Saves the pick and puts the character on the player and the title viewer.
     /// </summary>
     public void SelectCharacter(int index)
     {
-        if (!characterUnlocks[index].Unlocked) return;
         selectedCharacter = index;
         PlayerPrefs.SetInt("selectedCharacter", index);
         PlayerPrefs.Save();
@@ -112,6 +110,7 @@ public class CharacterUnlocking : SingletonMonoBehaviour<CharacterUnlocking>
     /// </summary>
     public void UpdateUnlockingState(RequireUnlock type, int value = -1)
     {
+        if (type == RequireUnlock.Coin || type == RequireUnlock.CompleteTuornament || type == RequireUnlock.Level) return;
         if (value < 0)
         {
             switch (type)
@@ -121,7 +120,6 @@ public class CharacterUnlocking : SingletonMonoBehaviour<CharacterUnlocking>
                 default: value = ScoreManager.Instance.Rank; break;
             }
         }
-        if (type == RequireUnlock.Coin || type == RequireUnlock.CompleteTuornament || type == RequireUnlock.Level) return;
 
         for (var i = 0; i < characterUnlocks.Count; i++)
         {

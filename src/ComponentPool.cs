@@ -10,7 +10,7 @@ public class ComponentPool<T> where T : Component
     private readonly Transform parent;
     private readonly Stack<T> pool = new Stack<T>();
 
-    public ComponentPool(T prefab, Transform parent = null)
+    public ComponentPool(T prefab, Transform parent)
     {
         this.prefab = prefab;
         this.parent = parent;
@@ -18,12 +18,7 @@ public class ComponentPool<T> where T : Component
 
     public T Rent()
     {
-        T item = null;
-        // Instances destroyed with their scene are skipped.
-        while (item == null && pool.Count > 0)
-            item = pool.Pop();
-        if (item == null)
-            item = Object.Instantiate(prefab, parent);
+        var item = pool.Count > 0 ? pool.Pop() : Object.Instantiate(prefab, parent);
         item.gameObject.SetActive(true);
         return item;
     }

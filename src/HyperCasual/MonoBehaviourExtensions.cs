@@ -10,9 +10,9 @@ namespace HyperCasual
         /// Calls onUpdate with the elapsed seconds every frame while less than duration has
         /// passed (0 on the first call), then onComplete. Runs as a coroutine of behaviour.
         /// </summary>
-        public static Coroutine DoOnEveryUpdate(this MonoBehaviour behaviour, float duration, Action<float> onUpdate, Action onComplete)
+        public static void DoOnEveryUpdate(this MonoBehaviour behaviour, float duration, Action<float> onUpdate, Action onComplete)
         {
-            return behaviour.StartCoroutine(EveryUpdate(duration, onUpdate, onComplete));
+            behaviour.StartCoroutine(EveryUpdate(duration, onUpdate, onComplete));
         }
 
         private static IEnumerator EveryUpdate(float duration, Action<float> onUpdate, Action onComplete)
