@@ -12,7 +12,7 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, OutQuad, InCubic, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, OutElastic, InBack, OutBack, OutBounce,
+        OutQuad, InCubic, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, OutElastic, InBack, OutBack, OutBounce,
     }
 
     public abstract class Tween
@@ -53,7 +53,6 @@ namespace DG.Tweening
             float u = 1f - t;
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.InCubic: return t * t * t;
                 case Ease.InQuint: return t * t * t * t * t;
                 case Ease.OutQuint: return 1f - u * u * u * u * u;
@@ -132,7 +131,7 @@ namespace DG.Tweening
     public static class DOVirtual
     {
         /// <summary>Calls callback after delay seconds.</summary>
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
+        public static Tween DelayedCall(float delay, TweenCallback callback)
             => DOTween.Add(new Tweener { duration = delay, onComplete = callback });
     }
 

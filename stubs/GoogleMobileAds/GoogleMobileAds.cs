@@ -23,11 +23,7 @@ namespace GoogleMobileAds.Api
         public string Message { get; set; }
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 
     /// <summary>The one rewarded video; EngineHost.Reset gives a fresh Instance.</summary>
     public class RewardBasedVideoAd
@@ -66,14 +62,14 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
-            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 
     public class InterstitialAd
     {
-        private bool loaded, destroyed;
+        private bool loaded;
 
         public InterstitialAd(string adUnitId) { }
 
@@ -83,7 +79,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (destroyed || RewardBasedVideoAd.Offline(this, OnAdFailedToLoad)) return;
+            if (RewardBasedVideoAd.Offline(this, OnAdFailedToLoad)) return;
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -98,10 +94,6 @@ namespace GoogleMobileAds.Api
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Destroy()
-        {
-            destroyed = true;
-            loaded = false;
-        }
+        public void Destroy() => loaded = false;
     }
 }

@@ -17,13 +17,13 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
 
     public enum PurchaseProcessingResult { Complete, Pending }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable = 1 }
 
     public class StandardPurchasingModule : IPurchasingModule
     {
@@ -87,7 +87,7 @@ namespace UnityEngine.Purchasing
         public Price googlePrice = new Price();
     }
 
-    /// <summary>Unity's catalog form: {"products":[{"id", "type" (0-2), "defaultDescription":{"title","description"}, "googlePrice":{"num"}}]}.</summary>
+    /// <summary>Unity's catalog form: {"products":[{"id", "type" (0-1), "defaultDescription":{"title","description"}, "googlePrice":{"num"}}]}.</summary>
     [Serializable]
     public class ProductCatalog
     {

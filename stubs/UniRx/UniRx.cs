@@ -12,7 +12,7 @@ namespace UniRx
         public static readonly Unit Default = new Unit();
     }
 
-    public enum FrameCountType { Update, FixedUpdate, EndOfFrame }
+    public enum FrameCountType { Update }
 
     /// <summary>An observable made from its subscribe function.</summary>
     internal class AnonymousObservable<T> : IObservable<T>
@@ -24,22 +24,16 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer) => subscribe(observer);
     }
 
+    /// <summary>Calls onNext for each value; no source here errs or completes.</summary>
     internal class AnonymousObserver<T> : IObserver<T>
     {
         private readonly Action<T> onNext;
-        private readonly Action<Exception> onError;
-        private readonly Action onCompleted;
 
-        public AnonymousObserver(Action<T> onNext, Action<Exception> onError, Action onCompleted)
-        {
-            this.onNext = onNext;
-            this.onError = onError;
-            this.onCompleted = onCompleted;
-        }
+        public AnonymousObserver(Action<T> onNext) { this.onNext = onNext; }
 
-        public void OnNext(T value) => onNext?.Invoke(value);
-        public void OnError(Exception error) { if (onError != null) onError(error); else throw error; }
-        public void OnCompleted() => onCompleted?.Invoke();
+        public void OnNext(T value) => onNext(value);
+        public void OnError(Exception error) => throw error;
+        public void OnCompleted() { }
     }
 
     internal class Disposable : IDisposable
@@ -56,30 +50,14 @@ namespace UniRx
         }
     }
 
-    /// <summary>Observers subscribed to it get each OnNext/OnError/OnCompleted.</summary>
-    public class Subject<T> : IObserver<T>, IObservable<T>
+    /// <summary>Observers subscribed to it get each OnNext.</summary>
+    public class Subject<T> : IObservable<T>
     {
         private readonly List<IObserver<T>> observers = new List<IObserver<T>>();
 
         public void OnNext(T value)
         {
             foreach (var o in observers.ToArray()) o.OnNext(value);
-        }
-
-        /// <summary>Ends every subscription with the error.</summary>
-        public void OnError(Exception error)
-        {
-            var ended = observers.ToArray();
-            observers.Clear();
-            foreach (var o in ended) o.OnError(error);
-        }
-
-        /// <summary>Ends every subscription.</summary>
-        public void OnCompleted()
-        {
-            var ended = observers.ToArray();
-            observers.Clear();
-            foreach (var o in ended) o.OnCompleted();
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
@@ -124,19 +102,18 @@ namespace UniRx
             => new AnonymousObservable<T>(observer =>
             {
                 var subscriptions = new List<IDisposable>();
-                foreach (var source in sources) subscriptions.Add(source.Subscribe(observer.OnNext, observer.OnError));
+                foreach (var source in sources) subscriptions.Add(source.Subscribe(observer.OnNext));
                 return new Disposable(() => subscriptions.ForEach(s => s.Dispose()));
             });
 
-        /// <summary>Each value, frameCount engine frames later (at that frame's OnFrame); every FrameCountType counts frames.</summary>
+        /// <summary>Each value, frameCount engine frames later (at that frame's OnFrame).</summary>
         public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
             => new AnonymousObservable<T>(observer =>
             {
-                var alive = new bool[] { true };
+                var alive = true;
                 var subscription = source.Subscribe(
-                    x => FrameDelays.Add(Time.frameCount + frameCount, () => { if (alive[0]) observer.OnNext(x); }),
-                    observer.OnError, observer.OnCompleted);
-                return new Disposable(() => { alive[0] = false; subscription.Dispose(); });
+                    x => FrameDelays.Add(Time.frameCount + frameCount, () => { if (alive) observer.OnNext(x); }));
+                return new Disposable(() => { alive = false; subscription.Dispose(); });
             });
     }
 
@@ -163,7 +140,7 @@ namespace UniRx
 
     public static class ObservableExtensions
     {
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError = null, Action onCompleted = null)
-            => source.Subscribe(new AnonymousObserver<T>(onNext, onError, onCompleted));
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
+            => source.Subscribe(new AnonymousObserver<T>(onNext));
     }
 }

@@ -130,7 +130,7 @@ namespace UnityEngine
             foreach (var t in go.transform.children.ToArray()) Refresh(t.gameObject);
         }
 
-        /// <summary>Awake the first time it is active in the hierarchy; OnEnable/OnDisable as active-and-enabled changes.</summary>
+        /// <summary>Awake the first time it is active in the hierarchy; OnEnable/OnDisable as that changes.</summary>
         internal static void Refresh(Component c)
         {
             if (building > 0 || c.destroyed) return;
@@ -141,12 +141,12 @@ namespace UnityEngine
                 Send(c, "Awake");
                 live = !c.destroyed && c.gameObject.activeInHierarchy;
             }
-            if (c is Behaviour b && (live && b.enabled) != b.on)
+            if (c is Behaviour b && live != b.on)
             {
                 b.on = !b.on;
                 Send(b, b.on ? "OnEnable" : "OnDisable");
             }
-            // Going inactive stops coroutines (disabling the script alone does not).
+            // Going inactive stops coroutines.
             if (!live && c is MonoBehaviour mb) mb.StopAllCoroutines();
         }
 
@@ -217,17 +217,16 @@ namespace UnityEngine
         internal static bool inFixed;
         static float m_DeltaTime, m_Time;
 
-        /// <summary>The frame's scaled step; inside a fixed step, fixedDeltaTime.</summary>
+        /// <summary>The frame's step; inside a fixed step, fixedDeltaTime.</summary>
         public static float deltaTime => inFixed ? fixedDeltaTime : m_DeltaTime;
         public static float time => inFixed ? fixedTime : m_Time;
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Begin(float dt)
         {
-            m_DeltaTime = dt * timeScale;
+            m_DeltaTime = dt;
             m_Time += m_DeltaTime;
         }
 
@@ -236,7 +235,6 @@ namespace UnityEngine
             inFixed = false;
             m_DeltaTime = m_Time = fixedTime = 0;
             fixedDeltaTime = 0.02f;
-            timeScale = 1f;
             frameCount = 0;
         }
     }

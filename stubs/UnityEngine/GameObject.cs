@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool m_Active = true;
         internal bool asset;
 
-        public GameObject() : this("New Game Object") { }
-
         /// <summary>A Transform subtype among the components (RectTransform) becomes the object's transform.</summary>
         public GameObject(string name, params Type[] components)
         {
@@ -118,13 +116,11 @@ namespace UnityEngine
         /// <summary>Throws for a component made with new, as Unity does.</summary>
         public Transform transform => m_GameObject is null ? throw new NullReferenceException("The component has no GameObject.") : m_GameObject.transform;
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
         [Obsolete("Property camera has been deprecated. Use GetComponent<Camera>() instead.")]
         public Component camera => throw new NotSupportedException("camera property has been deprecated");
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -135,15 +131,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool m_Enabled = true;
-
-        /// <summary>Turning it off sends OnDisable, on sends OnEnable (when the GameObject is active).</summary>
+        /// <summary>Whether it has had OnEnable (its GameObject is active in the hierarchy).</summary>
         public bool isActiveAndEnabled => on;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { if (m_Enabled == value) return; m_Enabled = value; if (gameObject is not null) EngineHost.Refresh(this); }
-        }
     }
 }

@@ -16,24 +16,20 @@ namespace UnityEngine
     /// </summary>
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj is null) return "";
             var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint })) WriteFields(w, obj);
+            using (var w = new Utf8JsonWriter(ms)) WriteFields(w, obj);
             return Encoding.UTF8.GetString(ms.ToArray());
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            var obj = Object.Create(type);
+            if (string.IsNullOrEmpty(json)) return default;
+            var obj = Object.Create(typeof(T));
             FromJsonOverwrite(json, obj);
-            return obj;
+            return (T)obj;
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

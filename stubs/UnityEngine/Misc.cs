@@ -1,5 +1,5 @@
 // Stand-in for the rest of UnityEngine used by the game (Unity engine): attributes, Debug, Screen, Camera, Application,
-// PlayerPrefs, Resources, Animator, audio, TrailRenderer, CanvasGroup, RectOffset, Sprite.
+// PlayerPrefs, Resources, Animator, audio, Renderer, Material, QualitySettings, TrailRenderer, CanvasGroup, RectOffset, Sprite.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     #endregion
@@ -53,10 +52,10 @@ namespace UnityEngine
         public static int height => 1920;
     }
 
-    /// <summary>No rendering; WorldToScreenPoint is a perspective projection from the camera's pose and vertical fieldOfView onto Screen.</summary>
+    /// <summary>No rendering; WorldToScreenPoint is a perspective projection from the camera's pose and Unity's default 60° vertical field of view onto Screen.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        const float fieldOfView = 60f;
 
         /// <summary>Pixels from the bottom left; z is the depth in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -68,9 +67,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -154,13 +153,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No state machine: triggers are only kept until reset.</summary>
+    /// <summary>No state machine: triggers change nothing.</summary>
     public class Animator : Behaviour
     {
-        readonly HashSet<string> triggers = new HashSet<string>();
-
-        public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void SetTrigger(string name) { }
+        public void ResetTrigger(string name) { }
     }
 
     public class Sprite : Object { }

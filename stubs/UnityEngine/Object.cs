@@ -44,7 +44,6 @@ namespace UnityEngine
 
         #region Instantiate
 
-        public static Object Instantiate(Object original) => Clone(original, null, false);
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
@@ -175,11 +174,9 @@ namespace UnityEngine
     /// <summary>A data asset. CreateInstance sends Awake and OnEnable, as Unity does.</summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var so = (ScriptableObject)Create(type);
+            var so = (T)Create(typeof(T));
             Wake(so);
             return so;
         }

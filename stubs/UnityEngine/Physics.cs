@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Acceleration = 5, Impulse = 1 }
 
     public struct Bounds
     {
@@ -35,16 +35,10 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) => this.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        /// <summary>Acceleration adds force over one fixed step; Impulse adds force / mass at once.</summary>
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (Time.fixedDeltaTime / mass); break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            if (!isKinematic) velocity += mode == ForceMode.Impulse ? force / mass : force * Time.fixedDeltaTime;
         }
     }
 
@@ -76,44 +70,26 @@ namespace UnityEngine
         }
     }
 
-    public struct RaycastHit
-    {
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
-    }
+    /// <summary>Nothing reads a hit's details here, so it carries none.</summary>
+    public struct RaycastHit { }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> pairs = new HashSet<(Collider, Collider)>();
 
         static IEnumerable<Collider> Colliders(int mask) => EngineHost.components.OfType<Collider>().Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0);
 
-        /// <summary>The nearest collider bounds (triggers too, as Unity's default) the ray enters within maxDistance.</summary>
+        /// <summary>Whether the ray enters some collider's bounds (triggers too, as Unity's default) within maxDistance.</summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+            => Colliders(layerMask).Any(c => RayBox(c.bounds, origin, direction.normalized) is var t && t >= 0 && t <= maxDistance);
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default;
-            var d = direction.normalized;
-            float best = maxDistance;
-            bool hit = false;
-            foreach (var c in Colliders(layerMask))
-            {
-                var t = RayBox(c.bounds, origin, d);
-                if (t >= 0 && t <= best)
-                {
-                    best = t;
-                    hit = true;
-                    hitInfo = new RaycastHit { collider = c, distance = t, point = origin + d * t };
-                }
-            }
-            return hit;
+            return Raycast(origin, direction, maxDistance, layerMask);
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(origin, direction, out _, maxDistance, layerMask);
 
         /// <summary>Colliders whose bounds touch the sphere.</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)

@@ -13,11 +13,9 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+        public Transform parent => m_Parent;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         /// <summary>Moves under p (last child); worldPositionStays keeps the world pose, else the local one.</summary>
         public void SetParent(Transform p, bool worldPositionStays)
@@ -59,7 +57,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -108,31 +105,10 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
-    /// <summary>
-    /// Layout rectangle: its size is sizeDelta plus the anchors' share of the parent's size (the screen at the top);
-    /// anchoredPosition is kept as localPosition x/y.
-    /// </summary>
+    /// <summary>Layout rectangle with anchors and pivot at the centre: its rect is sizeDelta centred on the pivot.</summary>
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Rect rect
-        {
-            get
-            {
-                Rect p = parent is RectTransform r ? r.rect : new Rect(0, 0, Screen.width, Screen.height);
-                float w = sizeDelta.x + (anchorMax.x - anchorMin.x) * p.width, h = sizeDelta.y + (anchorMax.y - anchorMin.y) * p.height;
-                return new Rect(-pivot.x * w, -pivot.y * h, w, h);
-            }
-        }
+        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) => calls.Add(call);
 
-        protected void RemoveCall(Delegate call) => calls.RemoveAll(c => c.Equals(call));
-
         protected Delegate[] PrepareInvoke() => calls.ToArray();
 
         public void RemoveAllListeners() => calls.Clear();
@@ -27,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
 
         public void Invoke()
         {
@@ -39,7 +36,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0)
         {
@@ -51,7 +47,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {
