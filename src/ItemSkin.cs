@@ -59,6 +59,8 @@ public class ItemSkin : MonoBehaviour
                         Require.text = string.Empty;
                         SelectLabel.text = "SELECT";
                         Selected.interactable = true;
+                        Selected.onClick.RemoveAllListeners();
+                        Selected.onClick.AddListener(() => { CharacterUnlocking.Instance.SelectCharacter(index); });
                     }else{
                         Require.text = "Kill " + kill.ToString("#,##0") + " enemy(s)";
                         SelectLabel.text = "LOCKED";

@@ -25,6 +25,7 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
 
     private int rank;
     private float currentExp;
+    private Coroutine updating;
 
     // Start is called before the first frame update
     void Start()
@@ -70,7 +71,9 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
     /// <param name="next">現在の経験値(合計)</param>
     public void OnUpdateView(int next) 
     {
-        StartCoroutine(UpdateGauge(next));
+        // One run at a time: a new total takes over from where the running one stands.
+        if (updating != null) StopCoroutine(updating);
+        updating = StartCoroutine(UpdateGauge(next));
     }
 
     private IEnumerator UpdateGauge(int nextExp)

@@ -233,13 +233,15 @@ public class ResultUI : MonoBehaviour
 
     public void OnClickDoubleExpButton()
     {
-        watchReward = true;
+        // The bonus is taken once per result: once a video has paid, a click does nothing.
+        if (watchReward) return;
         // Shows the doubled amount before the ad result arrives; exp is added only if the video
         // succeeds.
         ExpText.text = string.Format("+{0}exp", ScoreManager.Instance.currentExp * 2);
         ADSController.Instance.RequestRewardBasedVideo(true , (bool st , string sr) => {
             if (st == true)
             {
+                watchReward = true;
                 ScoreManager.Instance.AddExtExp(2);
             }
         });

@@ -105,6 +105,7 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
     {
         AddExp(currentExp * (multiplier - 1));
         currentExp *= multiplier;
+        RankGauge.Instance.OnUpdateView(Exp);
     }
 
     private void AddExp(int exp)

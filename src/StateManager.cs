@@ -40,6 +40,11 @@ public class StateManager : SingletonMonoBehaviour<StateManager>
     /// </summary>
     public GameObject rateDialog;
 
+    /// <summary>
+    /// The title's panel, shown only while the Title state runs.
+    /// </summary>
+    public GameObject title;
+
     private State current;
 
     static StateManager()
@@ -50,6 +55,8 @@ public class StateManager : SingletonMonoBehaviour<StateManager>
     protected override void AwakeValidly()
     {
         MakeStates();
+        Title.OnStart.Subscribe(_ => { title.SetActive(true); });
+        Title.OnEnd.Subscribe(_ => { title.SetActive(false); });
     }
 
     private static void MakeStates()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using HyperCasual.UI;
 using HyperCasual.User.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,6 +37,14 @@ public class CharacterTests : SceneTest
         if (!win) S.Player.Die();
         else foreach (var bot in S.Rule.ActiveEnemies.ToArray()) { bot.GetHit(S.Player); bot.Die(); }
         Until(StateManager.Result);
+    }
+
+    private static void Press(Transform item, float seconds)
+    {
+        var trigger = item.GetComponent<LongPressTrigger>();
+        trigger.OnPointerDown(null);
+        EngineHost.Run(seconds);
+        trigger.OnPointerUp(null);
     }
 
     private void Back()
@@ -95,6 +104,9 @@ public class CharacterTests : SceneTest
         Assert.Equal("SELECT", Card(4).SelectLabel.text);
         Assert.Equal("SELECT", Card(1).SelectLabel.text);
         Assert.True(Card(1).Selected.interactable);
+        // Unlocked by the kept kills as the card was filled, it selects on its first click.
+        Click(Card(1).Selected);
+        Assert.Equal(("SELECTED", 1), (Card(1).SelectLabel.text, S.Characters.selectedCharacter));
     }
 
     // The kept counts as a match raises them: kills, the win, the rank reached.
@@ -179,7 +191,10 @@ public class CharacterTests : SceneTest
         Assert.Equal("2/4", Shop("Gauge/Label").GetComponent<Text>().text);
         Assert.Equal(0.5f, Shop("Gauge/Fill").GetComponent<Image>().fillAmount);
 
+        // A tap is a click: it selects and opens no dialog.
+        Press(skins.GetChild(1), 0.1f);
         Click(skins.GetChild(1).GetComponent<Button>());
+        EngineHost.Run(1f);
         Assert.Equal(new[] { false, true, false, false }, skins.Cast<Transform>().Select(i => i.Find("Selected").gameObject.activeSelf));
         var next = Kit.Load();
         next.Init();
@@ -193,7 +208,8 @@ public class CharacterTests : SceneTest
         Assert.Equal("Kill 10 enemies", Shop("Achievement").GetComponent<Text>().text);
         Assert.True(next.GetSkinGroups()[0].Skins[1].IsSelected);
 
-        skins.GetChild(0).GetComponent<SkinItem>().OnLongPressButton();
+        // Held, even an unlocked skin shows its dialog.
+        Press(skins.GetChild(0), 0.6f);
         Assert.Equal("Free", dialog.transform.Find("Label").GetComponent<Text>().text);
         Assert.False(dialog.transform.Find("Gauge").gameObject.activeSelf);
         Click(S.ShopReturnButton);

@@ -284,16 +284,18 @@ public class MatchTests : SceneTest
     }
 
     [Fact]
-    public void TheHudIsHiddenOnTheTitleAndWhenThePlayerLoses()
+    public void TheHudIsHiddenOnTheTitleAndWhenThePlayerLosesAndTheTitlesButtonsShowOnlyOnTheTitle()
     {
         var hud = Scene.Hud.gameObject;
         Assert.False(hud.activeSelf);
+        Assert.True(Scene.Title.activeSelf);
         foreach (var end in new[] { StateManager.Title, StateManager.LosePlayer })
         {
             StateManager.Instance.ShiftTo(StateManager.CountDown);
-            Assert.True(hud.activeSelf);
+            Assert.True(hud.activeSelf && !Scene.Title.activeSelf);
             StateManager.Instance.ShiftTo(end);
             Assert.False(hud.activeSelf);
+            Assert.Equal(end == StateManager.Title, Scene.Title.activeSelf);
         }
     }
 

@@ -84,7 +84,8 @@ public class ResultTests : SceneTest
         Assert.Equal(new[] { false, false, false, false, true, false }, rows.Select(r => r.Find("PlayerMark").gameObject.activeSelf));
         var r = G.Result;
         Assert.Equal(("5th", Color.gray), (Txt(r, "OrderHeaderText").text, Img(r, "OrderHeader").color));
-        Assert.Equal(("+5", "kill : 1", $"killed by {bots[1].PlayerName}"), (Txt(r, "Exp").text, Txt(r, "KillCount").text, Txt(r, "KilledBy").text));
+        Assert.Equal(("+5", "kill : 1", $"killed by {bots[1].PlayerName}"), (Txt(r, "Exp").text, Txt(r, "KillCount").text, Txt(r, "UIforUnder2/KilledBy").text));
+        Assert.True(Txt(r, "UIforUnder2/KilledBy").gameObject.activeInHierarchy);
         // One star per exp point from 0.6 s, into the gauge, which then shows the new total.
         EngineHost.Run(0.75f);
         Assert.Equal(5, r.GetComponentsInChildren<StarAnimation>().Length);
@@ -104,9 +105,12 @@ public class ResultTests : SceneTest
         for (var i = 1; i <= 3; i++)
         {
             Play();
+            // A winner who was hit is told of no killer.
+            G.Player.GetHit(G.Rule.ActiveEnemies[0]);
             Win(0);
             ToResult(2.5f);
-            Assert.Equal(("1st", Color.yellow), (Txt(G.Result, "OrderHeaderText").text, Img(G.Result, "OrderHeader").color));
+            Assert.Equal(("1st", Color.yellow, false), (Txt(G.Result, "OrderHeaderText").text, Img(G.Result, "OrderHeader").color,
+                Txt(G.Result, "UIforUnder2/KilledBy").gameObject.activeInHierarchy));
             Click(G.ContinueButton);
             EngineHost.Run(0.05f);
             Assert.True(Now(StateManager.Title));
@@ -116,7 +120,7 @@ public class ResultTests : SceneTest
     }
 
     [Fact]
-    public void DoubleExpCountsTheMatchTwiceOnlyWhenTheRewardedVideoPays()
+    public void DoubleExpCountsTheMatchTwiceOnceOnlyWhenTheRewardedVideoPaysAndMovesTheGauge()
     {
         Application.internetReachability = NetworkReachability.NotReachable;
         try
@@ -124,13 +128,19 @@ public class ResultTests : SceneTest
             Reload();
             Play();
             Win(0);
-            ToResult(0.1f);
+            // The star has brought this match's 10 exp into the gauge.
+            ToResult(4f);
+            Assert.Equal(("0", "20"), (Txt(G.Gauge, "NowExp").text, Txt(G.Gauge, "RequireExp").text));
             // Offline the video cannot load: nothing is paid.
             Click(G.DoubleExpButton);
             Assert.Equal((10, 10, false), (S.currentExp, S.Exp, Within(true).IsSatisfied()));
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Click(G.DoubleExpButton);
             Assert.Equal((20, 20, true, "+20exp"), (S.currentExp, S.Exp, Within(true).IsSatisfied(), Txt(G.Result, "Exp").text));
+            Click(G.DoubleExpButton);
+            Assert.Equal((20, 20, "+20exp"), (S.currentExp, S.Exp, Txt(G.Result, "Exp").text));
+            EngineHost.Run(2f);
+            Assert.Equal(("10", "20"), (Txt(G.Gauge, "NowExp").text, Txt(G.Gauge, "RequireExp").text));
         }
         finally
         {
@@ -188,6 +198,9 @@ public class ResultTests : SceneTest
         EngineHost.Run(1.1f);
         Assert.True(Now(StateManager.Title));
         Assert.Equal((false, 1), (G.Roulette.gameObject.activeSelf, PlayerPrefs.GetInt("countRate", 0)));
+        // The gauge runs on to the total the reward made.
+        EngineHost.Run(2f);
+        Assert.Equal((S.Exp - ScoreManager.totalRequireExp[S.Rank - 1]).ToString(), Txt(G.Gauge, "NowExp").text);
     }
 
     private static float Turn(Transform t)

@@ -140,56 +140,56 @@ public class StoreTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void RemoveAdsShowsTheStoreItemFailsUnpaidAndKeepsWhatIsPaid()
+    public void SupporterPackShowsTheStoreItemFailsUnpaidAndKeepsWhatIsPaid()
     {
         var states = new List<State>();
-        Scene.RemoveAdsButton.onChangeButtonState.AddListener(states.Add);
+        Scene.SupporterButton.onChangeButtonState.AddListener(states.Add);
         Open(Scene);
         Assert.Equal(new[] { State.Initializing, State.Unpurchased }, states);
-        Assert.Equal("Remove Ads|Play without interstitial ads.|$1.99",
-            string.Join("|", Scene.RemoveAdsButton.GetComponentsInChildren<Text>().Select(t => t.text)));
+        Assert.Equal("Supporter Pack|A thank-you to the developers. It changes nothing in the game.|$1.99",
+            string.Join("|", Scene.SupporterButton.GetComponentsInChildren<Text>().Select(t => t.text)));
 
         var failures = new List<PurchaseManager.Error>();
-        Scene.RemoveAdsButton.onPurchaseFailed.AddListener((p, e) => failures.Add(e));
-        Click(Btn(Scene.RemoveAdsButton));
+        Scene.SupporterButton.onPurchaseFailed.AddListener((p, e) => failures.Add(e));
+        Click(Btn(Scene.SupporterButton));
         Assert.Equal(new[] { PurchaseManager.Error.UserCancelled }, failures);
-        Assert.True(Scene.RemoveAdsButton.State == State.Unpurchased && Btn(Scene.RemoveAdsButton).interactable);
+        Assert.True(Scene.SupporterButton.State == State.Unpurchased && Btn(Scene.SupporterButton).interactable);
 
         StandardPurchasingModule.TestPays = true;
-        Click(Btn(Scene.RemoveAdsButton));
-        Assert.True(Scene.RemoveAdsButton.State == State.Purchased && !Btn(Scene.RemoveAdsButton).interactable);
+        Click(Btn(Scene.SupporterButton));
+        Assert.True(Scene.SupporterButton.State == State.Purchased && !Btn(Scene.SupporterButton).interactable);
         var saved = PlayerPrefs.GetString("PurchaseDataKey");
-        Assert.True(saved.Length > 0 && !saved.Contains("remove_ads"));
+        Assert.True(saved.Length > 0 && !saved.Contains("supporter_pack"));
         var reloaded = SettingsObject<PurchaseManager>.Load();
         reloaded.Init();
-        Assert.True(reloaded.HasProduct("remove_ads"));
+        Assert.True(reloaded.HasProduct("supporter_pack"));
     }
 
     [Fact]
     public void AConsumableSellsAgainAndAnIdMissingFromTheCatalogShowsError()
     {
         Open(Scene);
-        var coins = Product("coins_100");
+        var tip = Product("tip");
         var missing = Product("gems_999");
         EngineHost.Frame();
         Assert.True(missing.State == State.Error && !Btn(missing).interactable);
 
         var failures = new List<PurchaseManager.Error>();
-        coins.onPurchaseFailed.AddListener((p, e) => failures.Add(e));
+        tip.onPurchaseFailed.AddListener((p, e) => failures.Add(e));
         Application.internetReachability = NetworkReachability.NotReachable;
-        Click(Btn(coins));
+        Click(Btn(tip));
         Assert.Equal(new[] { PurchaseManager.Error.NetworkUnavailable }, failures);
-        Assert.True(Btn(coins).interactable && Btn(Scene.RemoveAdsButton).interactable);
+        Assert.True(Btn(tip).interactable && Btn(Scene.SupporterButton).interactable);
 
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         StandardPurchasingModule.TestPays = true;
         var bought = 0;
-        coins.onPurchaseComplete.AddListener(p => bought++);
-        Click(Btn(coins));
-        Click(Btn(coins));
+        tip.onPurchaseComplete.AddListener(p => bought++);
+        Click(Btn(tip));
+        Click(Btn(tip));
         Assert.Equal(2, bought);
-        Assert.True(coins.State == State.Unpurchased && Btn(coins).interactable && !Purchases.HasProduct("coins_100"));
-        Assert.Equal(State.Unpurchased, Scene.RemoveAdsButton.State);
+        Assert.True(tip.State == State.Unpurchased && Btn(tip).interactable && !Purchases.HasProduct("tip"));
+        Assert.Equal(State.Unpurchased, Scene.SupporterButton.State);
     }
 
     [Fact]
@@ -204,15 +204,15 @@ public class StoreTests : SceneTest, IDisposable
         var s = Reload();
         Open(s);
         StandardPurchasingModule.TestPays = true;
-        Click(Btn(s.RemoveAdsButton));
+        Click(Btn(s.SupporterButton));
         Purchases.ResetData();
-        s.RemoveAdsButton.UpdateButton();
-        Assert.Equal(State.Unpurchased, s.RemoveAdsButton.State);
+        s.SupporterButton.UpdateButton();
+        Assert.Equal(State.Unpurchased, s.SupporterButton.State);
 
         var during = true;
-        s.RemoveAdsButton.onChangeButtonState.AddListener(_ => during = Btn(s.RestoreButton).interactable);
+        s.SupporterButton.onChangeButtonState.AddListener(_ => during = Btn(s.RestoreButton).interactable);
         Click(Btn(s.RestoreButton));
-        Assert.True(s.RemoveAdsButton.State == State.Purchased && Purchases.HasProduct("remove_ads"));
+        Assert.True(s.SupporterButton.State == State.Purchased && Purchases.HasProduct("supporter_pack"));
         Assert.False(during);
         Assert.True(Btn(s.RestoreButton).interactable);
     }
