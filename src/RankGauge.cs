@@ -25,7 +25,6 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
 
     private int rank;
     private float currentExp;
-    private Coroutine updating;
 
     // Start is called before the first frame update
     void Start()
@@ -72,8 +71,8 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
     public void OnUpdateView(int next) 
     {
         // One run at a time: a new total takes over from where the running one stands.
-        if (updating != null) StopCoroutine(updating);
-        updating = StartCoroutine(UpdateGauge(next));
+        StopAllCoroutines();
+        StartCoroutine(UpdateGauge(next));
     }
 
     private IEnumerator UpdateGauge(int nextExp)
