@@ -14,8 +14,8 @@ public class AIControllerRandomWalk : MonoBehaviour
     protected BallHolderController character;
     private int layerMask;
 
-    private readonly Quaternion leftTurn = Quaternion.Euler(0f, 5f, 0f);
-    private Quaternion rightTurn = Quaternion.Euler(0f, -5f, 0f);
+    private readonly Quaternion leftTurn = Quaternion.Euler(0f, -5f, 0f);
+    private Quaternion rightTurn = Quaternion.Euler(0f, 5f, 0f);
 
     public virtual void Init(AIInputWrapper input, BallHolderController character, int layerMask)
     {
@@ -60,7 +60,7 @@ public class AIControllerRandomWalk : MonoBehaviour
         {
             // Uses the same mask as the ground rays. The first "Player" hit within 50 units
             // replaces the heading with a unit vector toward it.
-            Collider[] hitColliders = Physics.OverlapSphere(transform.position, 50, layerMask);
+            Collider[] hitColliders = Physics.OverlapSphere(input.transform.position, 50, layerMask);
 
             if (hitColliders.Length > 0)
             {
@@ -68,7 +68,7 @@ public class AIControllerRandomWalk : MonoBehaviour
                 {
                     if (hitCollider.tag == "Player")
                     {
-                        Vector3 v = (hitCollider.transform.position - transform.position);
+                        Vector3 v = (hitCollider.transform.position - input.transform.position);
                         var norm = v.magnitude;
                         var accelDir = v / norm;
                         input.Direction = accelDir;

@@ -68,12 +68,14 @@ public class BallHolderController : MonoBehaviour
 
     private Coroutine snowballMakingReserve;
     [SerializeField] private GameObject fxTakeHit;
+    private IDisposable onCountDownStart;
+    private IDisposable onBackStart;
     private void Start()
     {
         rigid = GetComponent<Rigidbody>();
         onGroundConditionLayerMask = LayerMask.GetMask("FieldCollider");
         
-        StateManager.CountDown.OnStart
+        onCountDownStart = StateManager.CountDown.OnStart
             .Subscribe(_ =>
             {
                 Init();
@@ -96,7 +98,7 @@ public class BallHolderController : MonoBehaviour
 
         // On leaving the match, a held ball goes back to the pool and a pending ball-making
         // coroutine is stopped. Any exception in this cleanup is swallowed.
-        StateManager.Back.OnStart
+        onBackStart = StateManager.Back.OnStart
             .Subscribe(_ =>
             {
                 try
@@ -118,6 +120,13 @@ public class BallHolderController : MonoBehaviour
             });
         
         ResetAll();
+    }
+
+    // A destroyed fighter (a bot after its match) leaves the state streams.
+    private void OnDestroy()
+    {
+        onCountDownStart?.Dispose();
+        onBackStart?.Dispose();
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class CameraRig : MonoBehaviour
         // Only the direction is kept as-is. The distance is rebuilt from the target's scale every
         // frame.
         defaultDir = this.transform.position - Target.position;
-        defaultDistance = defaultDir.magnitude * (1 - ratioBySize);
+        defaultDistance = defaultDir.magnitude / (1 + ratioBySize);
         defaultDir = defaultDir.normalized;
 
         currentDistance = defaultDistance;
@@ -24,7 +24,7 @@ public class CameraRig : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Example: start distance 10 and ratio 0.5 give a base of 5. That is 7.5 at scale 1 and 10
+        // Example: start distance 15 and ratio 0.5 give a base of 10. That is 15 at scale 1 and 20
         // at scale 2.
         currentDistance = defaultDistance * (1 + ratioBySize * Target.localScale.x);
         this.transform.position = Target.position + defaultDir * currentDistance;

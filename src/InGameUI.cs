@@ -112,7 +112,8 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
         player.OnKillPlayer += (count) =>
         {
             // Position is reset first so a kill during a running tween restarts the popup from its
-            // base.
+            // base; the earlier rise and its pending hide are stopped.
+            scaleUpText.transform.DOKill();
             scaleUpText.transform.position = scaleupTextDefPos;
             scaleUpText.gameObject.SetActive(true);
             // Shows count+1, so a count of 2 reads "+3".
@@ -124,7 +125,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
                 {
                     scaleUpText.transform.position = scaleupTextDefPos;
                     scaleUpText.gameObject.SetActive(false);
-                });
+                }).SetTarget(scaleUpText.transform);
             });
         };
 

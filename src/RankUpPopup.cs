@@ -112,8 +112,8 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
         transform.DOScale(0.2f, 0.5f).SetEase(Ease.InBack);
         transform.DOMove(RankGauge.Instance.transform.position, 0.5f).SetEase(Ease.InQuint);
 
-        // The fade goes to 1, not 0, so the blind only hides once the tween completes.
-        BlindForRankUpView.DOFade(1f, 0.5f).OnComplete(
+        // The blind fades out, then hides once the tween completes.
+        BlindForRankUpView.DOFade(0f, 0.5f).OnComplete(
             () =>
             {
                 BlindForRankUpView.gameObject.SetActive(false);

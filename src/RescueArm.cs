@@ -19,6 +19,8 @@ public class RescueArm : MonoBehaviour
     [ContextMenu("rescueAnimation")]
     public void Rescue()
     {
+        // A Bye still rising would hide the arm when it ends.
+        this.transform.DOKill();
         this.gameObject.SetActive(true);
         // Constraint is turned on before the drop so the player follows the arm while it is held.
         playerConstraint.constraintActive = true;

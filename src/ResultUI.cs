@@ -116,10 +116,11 @@ public class ResultUI : MonoBehaviour
 
     /// <summary>
     /// Runs each time the result screen is shown: a win sound for first place, another sound for
-    /// the rest.
+    /// the rest. The scene's first enable, before Start hides the panel, plays nothing.
     /// </summary>
     private void OnEnable()
     {
+        if (!StateManager.Instance.NowStateIs(StateManager.Result)) return;
         int playerOrder = ScoreManager.Instance.playerOrder;
         print(playerOrder);
         if(playerOrder==1){

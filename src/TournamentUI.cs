@@ -55,6 +55,9 @@ public class TournamentUI : MonoBehaviour {
             textPrize.text = "PRIZE: " + CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].Name;
             PlayerPrefs.SetInt("IndexRewardUnlock", indexRewardUnlock);
             PlayerPrefs.Save();
+        } else {
+            // Every character is owned: no prize, so no tournament.
+            indexRewardUnlock = 10000;
         }
     }
     private void MakeHeroReward() {

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UniRx;
 
@@ -9,6 +10,8 @@ public class TrailForPool : MonoBehaviour {
     private float lifetime;
     private float deleteTime;
     private bool isFirstStart = true;
+    private IDisposable onResultEnd;
+    private IDisposable onGameStart;
     public float startWidth {
         get { return trail.startWidth; }
         set { trail.startWidth = value; }
@@ -24,15 +27,20 @@ public class TrailForPool : MonoBehaviour {
     private void OnEnable() {
         isFirstStart = false;
         trail = GetComponent<TrailRenderer>();
-        StateManager.Result.OnEnd.Subscribe(_ => {
+        onResultEnd = StateManager.Result.OnEnd.Subscribe(_ => {
             trail.time = 0;
             if(pool != null) {
                 pool.Return(this);
             }
         });
-        StateManager.Game.OnStart.Subscribe(_ => {
+        onGameStart = StateManager.Game.OnStart.Subscribe(_ => {
             trail.time = 5;
         });
+    }
+    // Each rent subscribes anew, so a trail put back in the pool (or destroyed) drops its own.
+    private void OnDisable() {
+        onResultEnd.Dispose();
+        onGameStart.Dispose();
     }
     private void Update() {
         if(lifetime > deleteTime) {

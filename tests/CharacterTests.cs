@@ -212,6 +212,11 @@ public class CharacterTests : SceneTest
         Press(skins.GetChild(0), 0.6f);
         Assert.Equal("Free", dialog.transform.Find("Label").GetComponent<Text>().text);
         Assert.False(dialog.transform.Find("Gauge").gameObject.activeSelf);
+        // A vertical list, whose top is 1, scrolls down to the selected skin.
+        var scroll = Shop("Scroll").GetComponent<ScrollRect>();
+        scroll.horizontal = false;
+        Click(S.ShopButton);
+        Assert.Equal(2f / 3, scroll.normalizedPosition.y, 4);
         Click(S.ShopReturnButton);
         Assert.False(S.Shop.gameObject.activeSelf);
     }

@@ -40,6 +40,8 @@ public class MatchTests : SceneTest
         var cam = Scene.Camera.transform;
         var start = P.transform.position;
         var offset = cam.position - start;
+        // At scale 1 the camera keeps the distance it was placed at, (0, 12, -10) from the player.
+        Assert.Equal(new Vector3(0, 12, -10).magnitude, offset.magnitude, 2);
         var director = P.GetComponentInChildren<InputDirector>().transform;
         Drag(0.05f);
         Assert.True(Vector3.Dot(director.forward, Vector3.right) > 0.99f && Vector3.Dot(P.transform.forward, Vector3.right) < 0.95f);
@@ -218,6 +220,11 @@ public class MatchTests : SceneTest
         ws[0].ChangeAI(AI.Stay);
         EngineHost.Frame();
         Assert.Equal(Vector3.zero, ws[0].Direction);
+        // A "Player" on the layer the walker searches draws its heading.
+        P.gameObject.layer = LayerMask.NameToLayer("FieldCollider");
+        ws[1].ChangeAI(AI.RandomWalk);
+        typeof(AIControllerRandomWalk).GetMethod("UpdateAiStatus", NP).Invoke(Get<object>(ws[1], "ai"), null);
+        Assert.True(Vector3.Distance((P.transform.position - ws[1].transform.position).normalized, ws[1].Direction) < 1e-4f);
     }
 
     [Fact]
@@ -311,6 +318,9 @@ public class MatchTests : SceneTest
         Assert.All(old, t => Assert.Null(Get<Transform>(t, "target")));
         EngineHost.Run(1.1f);
         Assert.All(old, t => Assert.False(t.gameObject.activeSelf));
+        // Put back in the pool, they no longer follow the states.
+        StateManager.Instance.ShiftTo(StateManager.Game);
+        Assert.All(old, t => Assert.Equal(0, t.time));
         model.UpdateTrails();
         Assert.All(old, t => Assert.True(t.gameObject.activeSelf));
     }

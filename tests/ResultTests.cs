@@ -71,11 +71,15 @@ public class ResultTests : SceneTest
     [Fact]
     public void ResultFillsRowsFromTheBottomMarksThePlayerAndShowsPlaceExpKillerStarsAndButtons()
     {
+        // The scene's start plays no result sound.
+        var audio = G.Result.GetComponent<AudioSource>();
+        Assert.Null(audio.clip);
         Play();
         var bots = G.Rule.ActiveEnemies.ToArray();
         Kill(bots[0], G.Player);
         Kill(G.Player, bots[1]);
         ToResult(0);
+        Assert.Same(G.Result.audioOther, audio.clip);
         var rows = G.ResultRows.Cast<Transform>().ToArray();
         string Col(string name) => string.Join(" ", rows.Select(r => r.Find(name).GetComponent<Text>().text));
         Assert.Equal("1st 2nd 3rd 4th 5th 6th", Col("Order"));

@@ -110,14 +110,26 @@ public class StoreTests : SceneTest, IDisposable
         EngineHost.Frame();
         Assert.True(d == null);
         for (var i = 6; i <= 15; i++) Assert.True(FinishMatch() == null);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        RateManager.Instance.Rate(5);
+        Assert.Equal("itms-apps://itunes.apple.com/app/id1234567890", Application.lastOpenedURL);
     }
 
-    // Stars follow the press only; a low rating mails feedback and, like "Remind me later", lets the dialog come back.
+    // Stars follow the press only; a low rating mails feedback and keeps the dialog away for a year, "Remind me later" for 12 hours.
     [Fact]
     public void LowRatingMailsFeedbackAndRemindMeLaterCloses()
     {
+        var hoursAgo = "{\"changedStateDateTime\":\"" + DateTime.Now.AddHours(-13) + "\"}";
         PlayerPrefs.SetInt("countRate", 4);
         var d = FinishMatch();
+        Click(d.transform.Find("Background").GetComponent<Button>());
+        EngineHost.Frame();
+        Assert.True(d == null);
+        PlayerPrefs.SetInt("countRate", 9);
+        Assert.True(FinishMatch() == null);
+        PlayerPrefs.SetString("RateData", hoursAgo);
+        PlayerPrefs.SetInt("countRate", 14);
+        d = FinishMatch();
         var stars = d.GetComponentsInChildren<RateStar>();
         Assert.Equal("*----", Lit(d));
         stars[3].OnPointerEnter(null);
@@ -126,17 +138,13 @@ public class StoreTests : SceneTest, IDisposable
         stars[2].OnPointerEnter(null);
         Assert.Equal("***--", Lit(d));
         stars[3].OnPointerUp(null);
-        Assert.StartsWith("mailto:feedback@studio.example?subject=Game(1.0) Feedback", Application.lastOpenedURL);
+        Assert.StartsWith("mailto:feedback@studio.example?subject=Game%281.0%29%20Feedback", Application.lastOpenedURL);
         stars[0].OnPointerDown(null);
         Assert.Equal("***--", Lit(d));
 
-        PlayerPrefs.SetInt("countRate", 9);
-        d = FinishMatch();
-        Click(d.transform.Find("Background").GetComponent<Button>());
-        EngineHost.Frame();
-        Assert.True(d == null);
-        PlayerPrefs.SetInt("countRate", 14);
-        Assert.True(FinishMatch() != null);
+        PlayerPrefs.SetString("RateData", hoursAgo);
+        PlayerPrefs.SetInt("countRate", 19);
+        Assert.True(FinishMatch() == null);
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening, Demigiant): tweens advanced by the engine's frame loop (EngineHost.OnFrame, Time.deltaTime).
 // Each tween takes its start value when it starts (after its delay), ends exactly on its end value, then calls OnComplete.
-// A tween whose target is destroyed stops; EngineHost.Reset drops every tween.
+// A tween whose target is destroyed stops; DOKill stops a target's tweens; EngineHost.Reset drops every tween.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal Object target;
+        internal object target;
         internal float duration, delay, elapsed;
         internal Ease ease = Ease.OutQuad;
         internal bool isRelative;
@@ -81,6 +81,8 @@ namespace DG.Tweening
         /// <summary>The end value is taken as an offset from the start value.</summary>
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        /// <summary>The object DOKill finds the tween by (and whose destruction stops it).</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
     }
 
     public static class DOTween
@@ -106,6 +108,14 @@ namespace DG.Tweening
                 if (tween.active) tween.Step(Time.deltaTime);
             }
             tweens.RemoveAll(t => !t.active);
+        }
+
+        /// <summary>Stops every running tween of that target, without completing it; returns how many.</summary>
+        internal static int Kill(object target)
+        {
+            var killed = tweens.FindAll(t => t.active && Equals(t.target, target));
+            killed.ForEach(t => t.active = false);
+            return killed.Count;
         }
 
         /// <summary>A tween of a Vector3 (axis -1) or of one of its axes (0 x, 1 y, 2 z), leaving the other axes as they are.</summary>
@@ -148,6 +158,7 @@ namespace DG.Tweening
         public static Tweener DOScaleX(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 0);
         public static Tweener DOScaleY(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 1);
         public static Tweener DOScaleZ(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 2);
+        public static int DOKill(this Component target) => DOTween.Kill(target);
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
             => DOTween.To(target, () => Vector3.one * target.alpha, v => target.alpha = v.x, Vector3.one * endValue, duration, 0);
 

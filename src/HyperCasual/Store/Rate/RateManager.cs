@@ -71,20 +71,22 @@ namespace HyperCasual.Store.Rate
 
         public bool ShowRateDialog()
         {
-            // Only the "rated" PlayerPrefs key is checked; a refusal or postponement still allows
-            // showing.
+            // A rating stops it for good; a refusal or postponement waits its interval from the
+            // change kept in RateData.
             var state = PlayerPrefs.GetString("rated", RateState.Unrated.ToString());
             if (state != RateState.Rated.ToString())
             {
                 var count = PlayerPrefs.GetInt("countRate",0);
+                var data = JsonUtility.FromJson<RateData>(PlayerPrefs.GetString(RateDataKey, JsonUtility.ToJson(new RateData())));
+                var interval = state == RateState.Refusal.ToString() ? intervalOnRefused : intervalOnPostponed;
                 // Shows the dialog on every fifth count from the countRate key; a count of 0 never
                 // shows it.
-                if (count > 0 && count%5==0)
+                if (count > 0 && count%5==0 && data.IsAfterFromRateAction(interval))
                 {
                     dialog = GetDialog();
                     dialog.Show(titleLabelText);
+                    return true;
                 }
-                // The return value is always false, even when the dialog is shown.
                 return false;
             }
 
@@ -107,9 +109,12 @@ namespace HyperCasual.Store.Rate
         {
             string url = string.Empty;
 
-            // This uses the Android market link scheme; it opens the store page for this app's
-            // identifier.
-            url = "market://details?id=" + Application.identifier;
+            // iOS opens the App Store page of appStoreId; elsewhere the Android market link opens
+            // the store page for this app's identifier.
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+                url = "itms-apps://itunes.apple.com/app/id" + appStoreId;
+            else
+                url = "market://details?id=" + Application.identifier;
 
             Application.OpenURL(url);
         }
@@ -121,9 +126,8 @@ namespace HyperCasual.Store.Rate
         /// <param name="body">Body.</param>
         public void OpenMailer(string subject, string body)
         {
-            // Subject and body go into the mailto address as they are, so spaces and symbols are
-            // not escaped.
-            var url = string.Format("mailto:{0}?subject={1}&body={2}", emailAdress, subject, body);
+            // Subject and body are escaped, so spaces and symbols reach the mail client whole.
+            var url = string.Format("mailto:{0}?subject={1}&body={2}", emailAdress, Uri.EscapeDataString(subject), Uri.EscapeDataString(body));
 
             Application.OpenURL(url);
         }
@@ -153,8 +157,9 @@ namespace HyperCasual.Store.Rate
 
         private void SetState(RateState state,int score = 0)
         {
-            // Only the state is saved; the score argument is ignored.
+            // The state, and in RateData the score and when it changed, for the intervals.
             PlayerPrefs.SetString("rated", state.ToString());
+            PlayerPrefs.SetString(RateDataKey, JsonUtility.ToJson(new RateData { State = state, RateScore = score, ChangedStateDateTime = DateTime.Now }));
             PlayerPrefs.Save();
         }
         #endregion

@@ -179,7 +179,7 @@ namespace HyperCasual.User.UI
                 }
                 else
                 {
-                    normalizedPosition = new Vector2(0f, -normalizedValue);
+                    normalizedPosition = new Vector2(0f, 1f - normalizedValue);
                 }
                 scroll.normalizedPosition = normalizedPosition;
             }
