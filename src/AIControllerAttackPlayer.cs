@@ -1,5 +1,4 @@
 using UnityEngine;
-using HyperCasual;
 
 public class AIControllerAttackPlayer : AIControllerRandomWalk
 {
@@ -8,19 +7,19 @@ public class AIControllerAttackPlayer : AIControllerRandomWalk
         UpdateIntervalTime = Random.Range(0.1f, 0.7f);
 
         // Points from the player to this character, which is the direction away from the player.
-        Vector3 dir = (input.transform.position - SingletonMonoBehaviour<GameRuleController>.Instance.Player.transform.position);
+        Vector3 dir = (input.transform.position - GameRuleController.Instance.Player.transform.position);
 
         // Within half a unit of the player, back away with a little sideways jitter.
         if (dir.magnitude < 0.5f)
         {
             input.Direction = dir + new Vector3(Random.Range(-0.3f, 0.3f), 0, Random.Range(-0.3f, 0.3f));
         }
-        else if (Vector3.Distance(input.transform.position, SingletonMonoBehaviour<GameRuleController>.Instance.Player.transform.position) <= 15)
+        else if (Vector3.Distance(input.transform.position, GameRuleController.Instance.Player.transform.position) <= 15)
         {
             UpdateIntervalTime = Random.Range(0.1f, 0.7f);
 
             // Within 15 units, head straight at the player, flattened onto the ground plane.
-            dir = (SingletonMonoBehaviour<GameRuleController>.Instance.Player.transform.position - input.transform.position);
+            dir = (GameRuleController.Instance.Player.transform.position - input.transform.position);
             dir.y = 0;
             dir = dir.normalized;
 
@@ -46,7 +45,7 @@ public class AIControllerAttackPlayer : AIControllerRandomWalk
             return;
         }
 
-        var inputDirection = (SingletonMonoBehaviour<GameRuleController>.Instance.Player.transform.position - input.transform.position).normalized;
+        var inputDirection = (GameRuleController.Instance.Player.transform.position - input.transform.position).normalized;
 
         // 0.95 allows about 18 degrees between facing and the player.
         if (Vector3.Dot(inputDirection, input.transform.forward) > 0.95f)

@@ -179,7 +179,7 @@ public class BallHolderController : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.Matching) || stateHero == StateHero.die || rigid.isKinematic) return;
+        if (StateManager.Instance.NowStateIs(StateManager.Matching) || stateHero == StateHero.die || rigid.isKinematic) return;
         
         if (other.gameObject.CompareTag("Player"))
         {
@@ -198,7 +198,7 @@ public class BallHolderController : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.Matching) || stateHero == StateHero.die || rigid.isKinematic) return;
+        if (StateManager.Instance.NowStateIs(StateManager.Matching) || stateHero == StateHero.die || rigid.isKinematic) return;
 
         // Setting isKinematic makes the guard above return on later Stay calls. Without it, one
         // visit to the dead area would spend several lives.
@@ -231,7 +231,7 @@ public class BallHolderController : MonoBehaviour
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        if (!SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.Game) || stateHero == StateHero.die || rigid.isKinematic) return;
+        if (!StateManager.Instance.NowStateIs(StateManager.Game) || stateHero == StateHero.die || rigid.isKinematic) return;
         if (isPlayer)
         {
             // Only the player is checked. Leaving the app for more than 10 s while over one enemy
@@ -246,7 +246,7 @@ public class BallHolderController : MonoBehaviour
                 var timeDif = timeEnter.Subtract(timeLeave).TotalSeconds;
                 if (timeDif > 10)
                 {
-                    var activeEnemies = SingletonMonoBehaviour<GameRuleController>.Instance.ActiveEnemies;
+                    var activeEnemies = GameRuleController.Instance.ActiveEnemies;
                     if (activeEnemies.Count > 1)
                     {
                         var activeEnemyIndex = UnityEngine.Random.Range(0, activeEnemies.Count);
@@ -571,11 +571,11 @@ public class BallHolderController : MonoBehaviour
 
         if (heldBall != null) yield break;
 
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.Title)) yield break;
+        if (StateManager.Instance.NowStateIs(StateManager.Title)) yield break;
 
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.SkinUI)) yield break;
+        if (StateManager.Instance.NowStateIs(StateManager.SkinUI)) yield break;
 
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.SettingUI)) yield break;
+        if (StateManager.Instance.NowStateIs(StateManager.SettingUI)) yield break;
         
         heldBall = PoolManager.Instance.snowballPool.Rent();
         heldBall.Init(this, snowBallHoldPos.transform, size);
@@ -587,7 +587,7 @@ public class BallHolderController : MonoBehaviour
     private void ShootSnowBall()
     {
         // Throwing is ignored during the countdown.
-        if (SingletonMonoBehaviour<StateManager>.Instance.NowStateIs(StateManager.CountDown)) return;
+        if (StateManager.Instance.NowStateIs(StateManager.CountDown)) return;
         if (heldBall == null) return;
 
         heldBall.AccelDirection = this.transform.forward.normalized;

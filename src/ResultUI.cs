@@ -36,7 +36,7 @@ public class ResultUI : MonoBehaviour
     /// <summary>
     /// Kill-cam layout is used only when enabled in settings and the player did not finish first.
     /// </summary>
-    bool isKillCamMode => SingletonMonoBehaviour<SettingManager>.Instance.EnableKillCameraResult && ScoreManager.Instance.playerOrder >= 2;
+    bool isKillCamMode => SettingManager.Instance.EnableKillCameraResult && ScoreManager.Instance.playerOrder >= 2;
 
 
     private void Start()

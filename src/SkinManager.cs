@@ -75,7 +75,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager> {
     }
 
     public void SelectSkin(Skin skin, Color color) {
-        SettingsObject<HyperCasual.User.SkinManager>.Instance.SelectSkin(skin);
+        HyperCasual.User.SkinManager.Instance.SelectSkin(skin);
         kvs.Value.Set("selectedColor", color);
         kvs.Value.Save();
     }

@@ -95,7 +95,7 @@ namespace HyperCasual.User.UI
                 dialog.Hide();
             }
 
-            skinGroups = SettingsObject<HyperCasual.User.SkinManager>.Instance.GetSkinGroups();
+            skinGroups = SkinManager.Instance.GetSkinGroups();
             // With no groups, nothing is rebuilt and the items from any earlier Init stay on
             // screen.
             if (skinGroups.Count == 0)
@@ -219,7 +219,7 @@ namespace HyperCasual.User.UI
             // moves. A locked skin opens the unlock dialog instead.
             if(skin.IsAvailable())
             {
-                SettingsObject<HyperCasual.User.SkinManager>.Instance.SelectSkin(skin);
+                SkinManager.Instance.SelectSkin(skin);
                 foreach (var skinItem in skinItems)
                 {
                     skinItem.Refresh();
