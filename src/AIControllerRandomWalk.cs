@@ -69,9 +69,7 @@ public class AIControllerRandomWalk : MonoBehaviour
                     if (hitCollider.tag == "Player")
                     {
                         Vector3 v = (hitCollider.transform.position - input.transform.position);
-                        var norm = v.magnitude;
-                        var accelDir = v / norm;
-                        input.Direction = accelDir;
+                        input.Direction = v / v.magnitude;
                         break;
                     }
                 }
@@ -94,12 +92,10 @@ public class AIControllerRandomWalk : MonoBehaviour
         // The probe origin is half a unit up and 2 ahead. Each short ray drops 1 unit from 3
         // further ahead or 3 along either side of the character's right.
         var vector = input.transform.position + Vector3.up * 0.5f + forward * 2f;
-        var target = vector + Vector3.down;
-
-        RaycastHit init;
-        bool isDirHit = Physics.Raycast(vector + forward * 3f, Vector3.down, out init, 1f, layerMask);
-        bool isLeftHit = Physics.Raycast(vector - input.transform.right * 3f, Vector3.down, out init, 1f, layerMask);
-        bool isRightHit = Physics.Raycast(vector + input.transform.right * 3f, Vector3.down, out init, 1f, layerMask);
+        RaycastHit hit;
+        bool isDirHit = Physics.Raycast(vector + forward * 3f, Vector3.down, out hit, 1f, layerMask);
+        bool isLeftHit = Physics.Raycast(vector - input.transform.right * 3f, Vector3.down, out hit, 1f, layerMask);
+        bool isRightHit = Physics.Raycast(vector + input.transform.right * 3f, Vector3.down, out hit, 1f, layerMask);
 
         if (!isDirHit && !isLeftHit && !isRightHit)
         {
@@ -108,9 +104,9 @@ public class AIControllerRandomWalk : MonoBehaviour
             // side's turn.
             vector = vector + forward * 5f;
 
-            bool isLongDirHit = Physics.Raycast(vector + forward * 3f, Vector3.down, out init, 10f, layerMask);
-            bool isLongLeftHit = Physics.Raycast(vector - input.transform.right * 6f, Vector3.down, out init, 10f, layerMask);
-            bool isLongRightHit = Physics.Raycast(vector + input.transform.right * 6f, Vector3.down, out init, 10f, layerMask);
+            bool isLongDirHit = Physics.Raycast(vector + forward * 3f, Vector3.down, out hit, 10f, layerMask);
+            bool isLongLeftHit = Physics.Raycast(vector - input.transform.right * 6f, Vector3.down, out hit, 10f, layerMask);
+            bool isLongRightHit = Physics.Raycast(vector + input.transform.right * 6f, Vector3.down, out hit, 10f, layerMask);
 
             if (!isLongDirHit && !isLongLeftHit && !isLongRightHit)
             {

@@ -89,9 +89,7 @@ public class BallHolderController : MonoBehaviour
             enemyKillCount++;
             if (isPlayer)
             {
-                int oldKillEnemy = PlayerPrefs.GetInt("killEnemy", 0);
-                int newKillEnemy = oldKillEnemy + 1;
-                PlayerPrefs.SetInt("killEnemy", newKillEnemy);
+                PlayerPrefs.SetInt("killEnemy", PlayerPrefs.GetInt("killEnemy", 0) + 1);
                 PlayerPrefs.Save();
             }
         };
@@ -242,8 +240,7 @@ public class BallHolderController : MonoBehaviour
             }
             else
             {
-                var timeEnter = System.DateTime.Now;
-                var timeDif = timeEnter.Subtract(timeLeave).TotalSeconds;
+                var timeDif = System.DateTime.Now.Subtract(timeLeave).TotalSeconds;
                 if (timeDif > 10)
                 {
                     var activeEnemies = GameRuleController.Instance.ActiveEnemies;
@@ -263,13 +260,13 @@ public class BallHolderController : MonoBehaviour
     void AttackEnemy()
     {
         if (enemyAttaking == null) return;
-        var tmp = enemyAttaking.gameObject.GetComponent<BallHolderController>();
+        var enemy = enemyAttaking.gameObject.GetComponent<BallHolderController>();
         // dir points from the enemy to this fighter. Negating it pushes the enemy away from the
         // attacker.
         var dir = transform.position - enemyAttaking.transform.position;
         dir.Normalize();
-        tmp.HitBackward(-dir);
-        tmp.GetHit(this);
+        enemy.HitBackward(-dir);
+        enemy.GetHit(this);
     }
 
     public void HitBackward(Vector3 direct)
@@ -302,8 +299,7 @@ public class BallHolderController : MonoBehaviour
     public bool CanShoot()
     {
         // Having no ball counts as size 0.
-        var ret = (heldBall != null ? heldBall.Size : 0f) < 0.6f;
-        return ret;
+        return (heldBall != null ? heldBall.Size : 0f) < 0.6f;
     }
     
     public void Shoot()
@@ -494,9 +490,7 @@ public class BallHolderController : MonoBehaviour
 
     private void UpdateStatus()
     {
-        bool isStandingObserved;
-
-        isStandingObserved = Physics.Raycast(this.transform.position + Vector3.up * 0.1f, Vector3.down, 0.2f, onGroundConditionLayerMask);
+        bool isStandingObserved = Physics.Raycast(this.transform.position + Vector3.up * 0.1f, Vector3.down, 0.2f, onGroundConditionLayerMask);
         // ^ binds tighter than &&, so this is true only on the step that goes from airborne to
         // grounded.
         var landing = isStandingObserved ^ isStanding && isStandingObserved;
@@ -530,12 +524,11 @@ public class BallHolderController : MonoBehaviour
 
         if (dir.magnitude > 0)
         {
-            var returnEnd = Vector3.Slerp(transform.forward, dir, RotateSensitivity);
-            var quaternion = Quaternion.LookRotation(returnEnd, Vector3.up);
-            rigid.MoveRotation(quaternion);
+            var heading = Vector3.Slerp(transform.forward, dir, RotateSensitivity);
+            rigid.MoveRotation(Quaternion.LookRotation(heading, Vector3.up));
             var pos = transform.position;
             // Larger fighters move faster. Example: scale 2 gives (2-1)*0.2 + 1 = 1.2.
-            rigid.MovePosition(rigid.position + sizeForwardRatio * MoveSensitivity * returnEnd * ((transform.localScale.x - 1) * 0.2f + 1));
+            rigid.MovePosition(rigid.position + sizeForwardRatio * MoveSensitivity * heading * ((transform.localScale.x - 1) * 0.2f + 1));
             if (heldBall != null)
             {
                 pos = rigid.position - pos;

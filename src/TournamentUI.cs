@@ -51,7 +51,7 @@ public class TournamentUI : MonoBehaviour {
         }
         if (listIndexHero.Count > 0) {
             indexRewardUnlock = listIndexHero[UnityEngine.Random.Range(0, listIndexHero.Count)];
-            GameObject icon3D = Instantiate(CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].FBX, contain3DIcon.transform);
+            Instantiate(CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].FBX, contain3DIcon.transform);
             textPrize.text = "PRIZE: " + CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].Name;
             PlayerPrefs.SetInt("IndexRewardUnlock", indexRewardUnlock);
             PlayerPrefs.Save();
@@ -64,7 +64,7 @@ public class TournamentUI : MonoBehaviour {
         foreach (Transform child in contain3DIcon.transform) {
             Destroy(child.gameObject);
         }
-        GameObject icon3D = Instantiate(CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].FBX, contain3DIcon.transform);
+        Instantiate(CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].FBX, contain3DIcon.transform);
         textPrize.text = "PRIZE: " + CharacterUnlocking.Instance.characterUnlocks[indexRewardUnlock].Name;
     }
     public void Success()
@@ -109,9 +109,9 @@ public class TournamentUI : MonoBehaviour {
         }
         nextTour = 0;
         string lastTime = PlayerPrefs.GetString("lastStarTime", "0");
-        long temp = 0;
-        if (Int64.TryParse(lastTime, out temp)) {
-            DateTime oldDate = DateTime.FromBinary(temp);
+        long lastTimeBinary = 0;
+        if (Int64.TryParse(lastTime, out lastTimeBinary)) {
+            DateTime oldDate = DateTime.FromBinary(lastTimeBinary);
             TimeSpan difference = DateTime.Now - oldDate;
             totalTime = 18000 - difference.TotalSeconds;
         } else
