@@ -108,9 +108,9 @@ public class ResultUI : MonoBehaviour
             RouletteButotnIcon.Rotate(0, 0, 180 * Time.deltaTime);
         });
 
-        foreach (var i in orders)
+        foreach (var order in orders)
         {
-            i.Reset();
+            order.Reset();
         }
     }
 

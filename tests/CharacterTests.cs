@@ -81,7 +81,7 @@ public class CharacterTests : SceneTest
         Assert.Equal("SELECT", Card(0).SelectLabel.text);
     }
 
-    // GAPS §3: the BUY listener pays, the gem is the card's own, "Kill 0" unlocks.
+    // The BUY listener pays, the gem is the card's own, "Kill 0" unlocks.
     [Fact]
     public void CardBuysWithEnoughCoinsShowsItsOwnGemAndUnlocksAtExactKills()
     {

@@ -34,7 +34,7 @@ namespace HyperCasual.Store.Rate
         private Sprite activeSprite;
         [SerializeField]
         private Sprite inactiveSprite;
-        [SpaceAttribute, SerializeField] private CanvasScaler canvas;
+        [Space, SerializeField] private CanvasScaler canvas;
         [SerializeField] private Button background;
         [SerializeField] private Text titleLabel;
 

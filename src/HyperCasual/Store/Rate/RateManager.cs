@@ -59,7 +59,7 @@ namespace HyperCasual.Store.Rate
         [SerializeField] private string postponeLabelText = "Remind me later";
 
         [Header("Android")]
-        [SerializeField] private string emailAdress = "feedback@studio.example";
+        [SerializeField] private string emailAdress = DefaultEmailAdress;
 
         bool IInitializable.IsInitialized { get { return IsInitialized; } }
 
