@@ -110,12 +110,10 @@ namespace DG.Tweening
             tweens.RemoveAll(t => !t.active);
         }
 
-        /// <summary>Stops every running tween of that target, without completing it; returns how many.</summary>
-        internal static int Kill(object target)
+        /// <summary>Stops every running tween of that target, without completing it.</summary>
+        internal static void Kill(object target)
         {
-            var killed = tweens.FindAll(t => t.active && Equals(t.target, target));
-            killed.ForEach(t => t.active = false);
-            return killed.Count;
+            tweens.FindAll(t => Equals(t.target, target)).ForEach(t => t.active = false);
         }
 
         /// <summary>A tween of a Vector3 (axis -1) or of one of its axes (0 x, 1 y, 2 z), leaving the other axes as they are.</summary>
@@ -158,7 +156,7 @@ namespace DG.Tweening
         public static Tweener DOScaleX(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 0);
         public static Tweener DOScaleY(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 1);
         public static Tweener DOScaleZ(this Transform t, float endValue, float duration) => Scale(t, Vector3.one * endValue, duration, 2);
-        public static int DOKill(this Component target) => DOTween.Kill(target);
+        public static void DOKill(this Component target) => DOTween.Kill(target);
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
             => DOTween.To(target, () => Vector3.one * target.alpha, v => target.alpha = v.x, Vector3.one * endValue, duration, 0);
 

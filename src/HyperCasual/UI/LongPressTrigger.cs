@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 namespace HyperCasual.UI
 {
     /// <summary>
-    /// A press held for duration seconds raises onLongPress; a shorter press raises nothing, so a tap stays a click.
+    /// A press held for duration seconds raises onLongPress; a shorter press raises nothing, so a tap
+    /// stays a click.
     /// </summary>
     public class LongPressTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
